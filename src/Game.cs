@@ -621,10 +621,8 @@ public class Game : MonoBehaviour {
 
 	public void SetButtonState(string aButtonName, bool aActive)
 	{
-		// Find returns null for a missing object, and GetComponent on null throws before the
-		// not-found branch can run.
 		GameObject go = GameObject.Find(aButtonName);
-		Button asbutton = go.GetComponent<Button>();
+		Button asbutton = go ? go.GetComponent<Button>() : null;
 		if (asbutton) {
 			asbutton.interactable = aActive;
 

@@ -25,7 +25,7 @@ public class Main : MonoBehaviour {
 	public void SetButtonState(string aButtonName, bool aActive)
 	{
 		GameObject go = GameObject.Find(aButtonName);
-		Button asbutton = go.GetComponent<Button>();
+		Button asbutton = go ? go.GetComponent<Button>() : null;
 		if (asbutton) {
 			asbutton.interactable = aActive;			
 		} else {
