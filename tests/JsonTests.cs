@@ -9,6 +9,7 @@ public class JsonTests : Host
 	{
 		Preferences prefs = new Preferences();
 		Assert.True(File.Exists(Path.Combine(SaveFolder, "Preferences.json")));
+		Assert.Equal(0.01f, new Preferences().Version);
 		prefs.LastWorld = "World2";
 		prefs.SoundVolume = 7;
 		prefs.Version = 0.5f;

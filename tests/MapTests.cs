@@ -63,7 +63,6 @@ public class MapTests : Host
 
 		Map.map[3, 3, 1] = 0;
 		Map.map[4, 30, 2] = 9;
-		Map.Lights.Clear();
 		Run("key l");
 		Assert.Equal(tiles, Map.map);
 		Assert.True(Map.mapLighting[10, 30].g > 0.4f);
