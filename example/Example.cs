@@ -58,7 +58,11 @@ public static class Example
 			break;
 		case "key":
 			Input.Keys.Add(words[1]);
-			Engine.Frame();
+			Input.KeysDown.Add(words[1]);
+			for (int i = words.Length > 2 ? int.Parse(words[2]) : 1; i > 0; i--)
+			{
+				Engine.Frame();
+			}
 			Input.Keys.Clear();
 			break;
 		case "mouse":
@@ -86,7 +90,7 @@ public static class Example
 			}
 			break;
 		default:
-			Console.WriteLine("Commands: click NAME, key K, mouse X Y, frames N, look");
+			Console.WriteLine("Commands: click NAME, key K [N], mouse X Y, frames N, look");
 			break;
 		}
 	}

@@ -384,6 +384,7 @@ public class Game : MonoBehaviour {
 				map.TileTexturePaddingY = N["map.TileTexturePaddingY"].AsInt;
 				map.TileGridWidth = N["map.TileGridWidth"].AsInt;
 				map.TileGridHeight = N["map.TileGridHeight"].AsInt;
+				map.Init();
 
 				for (int layer = 0; layer < 6; layer++)
 				{
@@ -500,12 +501,12 @@ public class Game : MonoBehaviour {
 		{
 			map.CurrentColor = Color.blue;	
 		}
-		if (Input.GetKey ("s"))
+		if (Input.GetKeyDown ("s"))
 		{
 			print ("SAVE GAME");
 			SaveGameBinary("World1");
 		}
-		if (Input.GetKey ("l"))
+		if (Input.GetKeyDown ("l"))
 		{
 			print ("LOAD GAME");
 			LoadGameBinary("World1");

@@ -58,14 +58,14 @@ public class MapLayer : MonoBehaviour
 	
 	void UpdateMesh (int tileWidth, int tileHeight, int gridWidth, int gridHeight){
 		// Fraction of the atlas one tile spans; e.g. a 512 px atlas of 32 px tiles gives 1/16 =
-		// 0.0625. The integer divisions truncate if the sizes do not divide evenly.
-		float TextureXOffset = 1f / (map.TextureWidth/map.TileTextureWidth);
-		float TextureYOffset = 1f / (map.TextureHeight/map.TileTextureHeight);
-		float TexturePaddingXOffset = 1f / (map.TextureWidth/(map.TileTextureWidth-map.TileTexturePaddingX));
+		// 0.0625.
+		float TextureXOffset = 1f / ((float)map.TextureWidth/map.TileTextureWidth);
+		float TextureYOffset = 1f / ((float)map.TextureHeight/map.TileTextureHeight);
+		float TexturePaddingXOffset = 1f / ((float)map.TextureWidth/(map.TileTextureWidth-map.TileTexturePaddingX));
 		// Converts the padded-tile fraction into the inset applied to each tile edge, so sampling
 		// stays inside the tile and does not bleed into neighbours.
 		TexturePaddingXOffset = TextureXOffset-TexturePaddingXOffset;
-		float TexturePaddingYOffset = 1f / (map.TextureHeight/(map.TileTextureHeight-map.TileTexturePaddingY));
+		float TexturePaddingYOffset = 1f / ((float)map.TextureHeight/(map.TileTextureHeight-map.TileTexturePaddingY));
 		TexturePaddingYOffset = TextureYOffset-TexturePaddingYOffset;
 		
 		int startXTile = 0;
@@ -104,9 +104,10 @@ public class MapLayer : MonoBehaviour
 		index = 0;
 		triIndex = 0;
 		bool init = false;
-		if(vertices == null)
+		if(vertices == null || vertices.Length != (endXTile-startXTile)*(endYTile-startYTile)*4)
 		{
 			init = true;
+			mesh.Clear();
 			int numTrisTemp = 0;
 			for(int y=startYTile;y<endYTile;y++){
 				for(int x=startXTile;x<endXTile;x++)
@@ -114,8 +115,8 @@ public class MapLayer : MonoBehaviour
 					numTrisTemp++;
 				}
 			}
-			// Arrays are sized once, on the first call, for the tile range visible then; a later
-			// larger clip range would index past them, so the range is assumed not to grow.
+			// Arrays are sized for the tile range visible now, and again whenever that range
+			// changes size.
 			vertices = new Vector3[numTrisTemp*4];
 			// The Logic layer gets no colour array, which leaves mesh colours unset and skips
 			// lighting for that layer.
@@ -129,8 +130,8 @@ public class MapLayer : MonoBehaviour
 		for (int y = startYTile; y < endYTile; y++) {
 			for (int x = startXTile; x < endXTile;x++){
 				AddVertices3(tileWidth, tileHeight, (x*tileWidth)-xOffset, (-y*tileHeight)+yOffset);
-				// Triangle indices depend only on quad order, so they are written once; later
-				// frames only rewrite positions, colours and UVs.
+				// Triangle indices depend only on quad order, so they are written when the arrays
+				// are sized; other frames only rewrite positions, colours and UVs.
 				if(init)
 				AddTriangles2();
 				// Lighting and tile lookups are only made inside the grid height; mapLighting[x,y]
@@ -173,7 +174,7 @@ public class MapLayer : MonoBehaviour
 		mesh.vertices = vertices;
 		mesh.colors = colors;
 		mesh.uv = uvs;
-		// Normals and bounds are computed only when the topology is first set; bounds are not
+		// Normals and bounds are computed only when the topology is set; bounds are not
 		// refreshed when the clip offset moves the vertices.
 		if(init)
 		{
@@ -304,8 +305,8 @@ public class MapLayer : MonoBehaviour
 	}
 
 	private void AddUvs(int tile, float TextureXOffset, float TextureYOffset, float TexturePaddingXOffset, float TexturePaddingYOffset, ICollection<Vector2> uvs) {
-		int tileXOffset = tile % (map.TileTextureWidth);
-		int tileYOffset = tile / (map.TileTextureWidth);
+		int tileXOffset = tile % (map.TextureWidth /map.TileTextureWidth);
+		int tileYOffset = tile / (map.TextureWidth /map.TileTextureWidth);
 		float a = (tileXOffset) * TextureXOffset;
 		a += TexturePaddingXOffset;
 		float b = (tileXOffset + 1) * TextureXOffset;

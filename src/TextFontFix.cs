@@ -48,6 +48,10 @@ public class TextFontFix : MonoBehaviour
 
 		foreach(Text t in textObjectDict.Keys)
 		{
+			if(!t)
+			{	//destroyed with the scene it was in
+				continue;
+			}
 			if(applyUnityTextFix)
 			{
 				if(textObjectDict[t].r < 0.1f && textObjectDict[t].g < 0.1f && textObjectDict[t].b < 0.1f)

@@ -47,7 +47,15 @@ public class MapTests : Host
 		Assert.Equal((Map.GroundTile / 32) / 32f, blocks.uv[quad].y, 0.002);
 		Assert.Equal(Color.white, blocks.colors[quad - 28 * 4]);
 		Assert.Equal(Color.black, blocks.colors[quad + 2 * 28 * 4]);
+		Assert.Equal(30f / 1024f, blocks.uv[quad + 1].x - blocks.uv[quad].x, 6);
 		Assert.Null(GameObject.Find("Logic").GetComponent<MeshFilter>().sharedMesh.colors);
+
+		Game.player.PositionX = Map.TileGridWidth * Map.TileWidth - 100;
+		Run("frames 1");
+		Assert.Equal(17 * 21 * 4, blocks.vertices.Length);
+		Map.Clip = false;
+		Run("frames 1");
+		Assert.Equal(100 * 50 * 4, blocks.vertices.Length);
 	}
 
 	[Fact]
@@ -57,13 +65,15 @@ public class MapTests : Host
 		Map.map[3, 3, 1] = 7;
 		Map.AddLight(10, 30, Color.green, 0.5f, 3);
 		Map.ResetLighting();
-		Run("key s");
+		Run("key s 6");
 		ushort[,,] tiles = (ushort[,,])Map.map.Clone();
 		Color[,] lighting = (Color[,])Map.mapLighting.Clone();
 
 		Map.map[3, 3, 1] = 0;
 		Map.map[4, 30, 2] = 9;
-		Run("key l");
+		Run("key l 6");
+		Assert.Equal(2, Output.Split("SAVE GAME").Length);
+		Assert.Equal(2, Output.Split("LOAD GAME").Length);
 		Assert.Equal(tiles, Map.map);
 		Assert.True(Map.mapLighting[10, 30].g > 0.4f);
 		for (int y = 0; y < Map.TileGridHeight; y++)

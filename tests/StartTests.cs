@@ -107,6 +107,8 @@ public class StartTests : Host
 		Assert.Equal(Color.black, text.color);
 		Run("frames 180");
 		Assert.NotEqual(Color.black, text.color);
+		Run("click Play", "click Exit", "frames 2");
+		Assert.NotEqual(Color.black, GameObject.Find("ContinueText").GetComponent<Text>().color);
 	}
 
 	[Fact]

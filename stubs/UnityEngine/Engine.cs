@@ -64,6 +64,7 @@ namespace UnityEngine
 						mb.Send("Update");
 				}
 			}
+			Input.KeysDown.Clear();
 			Time += 1f / 60f;
 			foreach (Invocation inv in Invocations.ToArray())
 			{
@@ -354,12 +355,19 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static HashSet<string> Keys = new HashSet<string>();
+		// Keys pressed since the last frame began; each frame clears it.
+		public static HashSet<string> KeysDown = new HashSet<string>();
 		public static bool MouseDown;
 		public static Vector3 mousePosition;
 
 		public static bool GetKey(string aName)
 		{
 			return Keys.Contains(aName);
+		}
+
+		public static bool GetKeyDown(string aName)
+		{
+			return KeysDown.Contains(aName);
 		}
 
 		public static bool GetMouseButtonDown(int aButton)

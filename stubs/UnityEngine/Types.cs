@@ -119,6 +119,14 @@ namespace UnityEngine
 		public Vector2[] uv;
 		public int[] triangles;
 
+		public void Clear()
+		{
+			vertices = null;
+			colors = null;
+			uv = null;
+			triangles = null;
+		}
+
 		public void RecalculateNormals()
 		{
 		}
@@ -164,7 +172,21 @@ namespace UnityEngine.UI
 	public class Text : Component
 	{
 		public string text = string.Empty;
-		public Color color = Color.black;
+		private Color textColor = Color.black;
+
+		// As in the engine, a destroyed text refuses a change of colour.
+		public Color color
+		{
+			get { return textColor; }
+			set
+			{
+				if (!this && !value.Equals(textColor))
+				{
+					throw new InvalidOperationException("The Text has been destroyed");
+				}
+				textColor = value;
+			}
+		}
 	}
 
 	public class Button : Component
