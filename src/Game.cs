@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -36,8 +35,6 @@ public class Game : MonoBehaviour {
 	public Color color1 = Color.blue;
 
 	void Awake() {
-
-		int stdcolorsize = Marshal.SizeOf(typeof(Color32));
 
 		Application.targetFrameRate = 60;
 		prefs = new Preferences ();
@@ -129,7 +126,7 @@ public class Game : MonoBehaviour {
 
 			// Format version 1. The loader skips the whole body on any other value, so a layout
 			// change needs a new number and a matching reader branch.
-			bw.Write((int)1); //Version of File
+			bw.Write(1); //Version of File
 
 			bw.Write(map.TileWidth);
 			bw.Write(map.TileHeight);
@@ -148,9 +145,7 @@ public class Game : MonoBehaviour {
 			{
 				for (int TileX = 0; TileX < map.TileGridWidth; TileX++)
 				{
-					// The cast keeps only the low 16 bits, so tile ids above 65535 do not survive
-					// a save.
-					bw.Write((UInt16)map.map[TileX,TileY,layer]);
+					bw.Write(map.map[TileX,TileY,layer]);
 				}
 			}
 			}
@@ -168,13 +163,13 @@ public class Game : MonoBehaviour {
 										((UInt32)(255.0f * map.mapLighting[TileX,TileY].b)) << 8 |
 										((UInt32)(255.0f * map.mapLighting[TileX,TileY].a)
 										);
-					bw.Write((UInt32)color);
+					bw.Write(color);
 				}
 			}
 
 			// The count is written as an int and read back as a UInt32. The two agree only while
 			// the count is not negative.
-			bw.Write((int)sprites.Count);
+			bw.Write(sprites.Count);
 			for (int i = 0; i < sprites.Count; i++)
 			{
 				Sprite spr = sprites[i];
@@ -186,7 +181,7 @@ public class Game : MonoBehaviour {
 				bw.Write(spr.PositionY);
 			}
 
-			bw.Write((int)map.Lights.Count);
+			bw.Write(map.Lights.Count);
 			for (int i = 0; i < map.Lights.Count; i++)
 			{
 				Light l = map.Lights[i];
