@@ -61,11 +61,10 @@ public class Task
 	
 	private ushort GetTile(int aX, int aY)
 	{
-		int blah2 = -32;
-		int blah = 1024+blah2;
-		blah += blah2*aY + aX;
-		ushort vec = (ushort)(blah);
-		return vec;
+		int rowStep = -32;
+		int tile = 1024+rowStep;
+		tile += rowStep*aY + aX;
+		return (ushort)tile;
 	}
 	
 	public void SpawnShatter(Map aMap)
@@ -80,8 +79,8 @@ public class Task
 		int cameraOffsetY = (int)aMap.transform.position.y+aMap.CameraY;
 		// Tiles are 30 units; the +16 and -16+30 offsets place the shatter effect relative to the
 		// tile in world space.
-		Vector3 tempVec = new Vector3(TileX*30+cameraOffsetX+16, -TileY*30+cameraOffsetY-16+30, 0);
-		GameObject go = (GameObject)UnityEngine.Object.Instantiate(blockObject,tempVec, Quaternion.identity);
+		Vector3 position = new Vector3(TileX*30+cameraOffsetX+16, -TileY*30+cameraOffsetY-16+30, 0);
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(blockObject,position, Quaternion.identity);
 		ChildSprite = go;
 		Animator anim = go.GetComponent<Animator>();
 		// The animation starts further along as Count drops, so repeated digging shows the block
@@ -170,9 +169,6 @@ public class Task
 			{
 				if(Item.Background == true)
 				{
-					ushort blah = (ushort)992;
-					blah = (ushort)(blah-60);
-					ushort stone = blah;
 					if(Item.Name == "rock")
 					{
 						// Background rock is stored five tiles past its item tile.
@@ -192,9 +188,6 @@ public class Task
 				{	
 					if(Item.Foreground)
 					{
-						ushort blah = (ushort)992;
-						blah = (ushort)(blah-64);
-						ushort tempVec = (ushort)blah;
 						aMap.map[TileX,TileY,3] = (ushort)(Item.Tile);
 						if(Item.Name == "torch")
 						{
