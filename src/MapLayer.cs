@@ -108,23 +108,23 @@ public class MapLayer : MonoBehaviour
 		{
 			init = true;
 			mesh.Clear();
-			int numTrisTemp = 0;
+			int numTiles = 0;
 			for(int y=startYTile;y<endYTile;y++){
 				for(int x=startXTile;x<endXTile;x++)
 				{
-					numTrisTemp++;
+					numTiles++;
 				}
 			}
 			// Arrays are sized for the tile range visible now, and again whenever that range
 			// changes size.
-			vertices = new Vector3[numTrisTemp*4];
+			vertices = new Vector3[numTiles*4];
 			// The Logic layer gets no colour array, which leaves mesh colours unset and skips
 			// lighting for that layer.
 			if(Layer != Map.MapLayers.Logic)
-				colors = new Color[numTrisTemp*4];
-			triangles = new int[numTrisTemp*6];
-			normals = new Vector3[numTrisTemp*4];
-			uvs = new Vector2[numTrisTemp*4];
+				colors = new Color[numTiles*4];
+			triangles = new int[numTiles*6];
+			normals = new Vector3[numTiles*4];
+			uvs = new Vector2[numTiles*4];
 		}
 		
 		for (int y = startYTile; y < endYTile; y++) {
