@@ -42,9 +42,7 @@ public class TextFontFix : MonoBehaviour
 	
 	public void TextUpdate()
 	{
-		bool flip = true;
-		
-		applyUnityTextFix ^= flip;
+		applyUnityTextFix = !applyUnityTextFix;
 
 		foreach(Text t in textObjectDict.Keys)
 		{
